@@ -26,7 +26,7 @@ namespace EvmeLio.Email
         public static Task SendForgotPasswordEmailAsync(this IEmailService emailService,
                                                 ForgotPasswordEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates\\Email\\ForgotPasswordEmailTemplate.html");
+            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/ForgotPasswordEmailTemplate.html");
             strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
             return emailService.SendEmailAsync(model.Email, "Sample Store | Password Reset", strForgotPasswordTemplate);
         }
@@ -34,7 +34,7 @@ namespace EvmeLio.Email
         public static Task SendEnquiryEmailAsync(this IEmailService emailService,
                                                 ForgotPasswordEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates\\Email\\EnquiryEmailTemplate.html");
+            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/EnquiryEmailTemplate.html");
             strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
             return emailService.SendEmailAsync(model.Email, "Sample Store | Enquiry", strForgotPasswordTemplate);
         }
@@ -42,7 +42,7 @@ namespace EvmeLio.Email
         public static Task SendEnquiryEmailToAdminAsync(this IEmailService emailService,
                                                 EnquiryEmailModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates\\Email\\EnquiryEmailForAdminTemplate.html");
+            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/EnquiryEmailForAdminTemplate.html");
 
             if (model.TypeOfEnquiry == 1)
                 model.Website = "Sample Store";
@@ -56,7 +56,7 @@ namespace EvmeLio.Email
         public static Task SendInvitationWithAttachmentEmailAsync(this IEmailService emailService,
                                                 ForgotPasswordEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates\\Email\\InvitationEmailTemplate.html");
+            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/InvitationEmailTemplate.html");
             strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
             return emailService.SendEmailWithAttachmentAsync(model.Email, "Sample Store | Enquiry", strForgotPasswordTemplate, model.Link);
         }
@@ -64,7 +64,7 @@ namespace EvmeLio.Email
         public static Task SendInvitationForAdminEmailAsync(this IEmailService emailService,
                                                 InvitationEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates\\Email\\InvitationSentToAdmin.html");
+            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/InvitationSentToAdmin.html");
             strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
             return emailService.SendEmailAsync(model.AdminEmail, "New Query received", strForgotPasswordTemplate);
         }

@@ -1,0 +1,8 @@
+namespace ZenviVexAdminModels.DataTableModel
+{
+    public enum DtOrderDir
+    {
+        Asc = 0,
+        Desc = 1
+    }
+}

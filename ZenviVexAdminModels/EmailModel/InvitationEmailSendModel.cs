@@ -1,0 +1,7 @@
+namespace ZenviVexAdminModels.EmailModel
+{
+    public class InvitationEmailSendModel
+    {
+        public string AdminEmail { get; set; }
+    }
+}
