@@ -25,9 +25,9 @@ namespace EvmeLio.Email
             return ExecuteWithAttachment(subject, message, email, Attachement);
         }
 
-        public Task Execute(string subject, string message, string email)
+        public async Task Execute(string subject, string message, string email)
         {
-            var smtpClient = new SmtpClient()
+            using var smtpClient = new SmtpClient()
             {
                 UseDefaultCredentials = false,
                 Credentials = new NetworkCredential(SmtpOptions.Username, SmtpOptions.Password),
@@ -36,7 +36,7 @@ namespace EvmeLio.Email
                 DeliveryMethod = SmtpDeliveryMethod.Network,
                 EnableSsl = SmtpOptions.EnableSsl
             };
-            var mail = new MailMessage
+            using var mail = new MailMessage
             {
                 From = new MailAddress(SmtpOptions.From, SmtpOptions.ReplyDisplayName),
                 Subject = subject,
@@ -45,13 +45,13 @@ namespace EvmeLio.Email
             };
             mail.ReplyToList.Add(SmtpOptions.ReplyTo);
             mail.To.Add(email);
-            return smtpClient.SendMailAsync(mail);
+            await smtpClient.SendMailAsync(mail);
         }
 
 
-        public Task ExecuteWithAttachment(string subject, string message, string email,string Attachement)
+        public async Task ExecuteWithAttachment(string subject, string message, string email,string Attachement)
         {
-            var smtpClient = new SmtpClient()
+            using var smtpClient = new SmtpClient()
             {
                 UseDefaultCredentials = false,
                 Credentials = new NetworkCredential(SmtpOptions.Username, SmtpOptions.Password),
@@ -60,7 +60,7 @@ namespace EvmeLio.Email
                 DeliveryMethod = SmtpDeliveryMethod.Network,
                 EnableSsl = SmtpOptions.EnableSsl
             };
-            var mail = new MailMessage
+            using var mail = new MailMessage
             {
                 From = new MailAddress(SmtpOptions.From, SmtpOptions.ReplyDisplayName),
                 Subject = subject,
@@ -70,7 +70,7 @@ namespace EvmeLio.Email
             mail.Attachments.Add(new Attachment(Attachement));
             mail.ReplyToList.Add(SmtpOptions.ReplyTo);
             mail.To.Add(email);
-            return smtpClient.SendMailAsync(mail);
+            await smtpClient.SendMailAsync(mail);
         }
     }
 }

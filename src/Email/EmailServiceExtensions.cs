@@ -1,5 +1,6 @@
 using ZenviVexAdminModels.EmailModel;
 using System.IO;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
@@ -16,7 +17,7 @@ namespace EvmeLio.Email
                 var propInfo = model.GetType().GetProperty(fieldName);
                 if (propInfo != null)
                 {
-                    var newValue = (propInfo.GetValue(model) as string) ?? string.Empty;
+                    var newValue = WebUtility.HtmlEncode(propInfo.GetValue(model) as string) ?? string.Empty;
                     template = template.Replace(match.Value, newValue);
                 }
             }

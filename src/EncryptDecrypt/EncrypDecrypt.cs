@@ -11,7 +11,7 @@ namespace EvmeLio.EncryptDecrypt
 
         private byte[] key = new byte[0];
         private readonly byte[] IV = new byte[8] { 0x12, 0x34, 0x56, 0x78, 0x90, 0xAB, 0xCD, 0xEF };
-        private readonly string EncryptionKey = "CHANGEME";
+        private readonly string EncryptionKey = Environment.GetEnvironmentVariable("EVMELIO_ENCRYPTION_KEY") ?? "CHANGEME";
 
         #endregion
 

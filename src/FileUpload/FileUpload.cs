@@ -6,7 +6,9 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Options;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading.Tasks;
 using TinifyAPI;
 
 namespace EvmeLio.FileUpload
@@ -22,7 +24,7 @@ namespace EvmeLio.FileUpload
             _Configrations = Configrations.Value;
         }
 
-        public async void UploadFileInAWSWithTinify(IFormFile file, string FileName, string FileFullName, string bucketSubName)
+        public async Task UploadFileInAWSWithTinify(IFormFile file, string FileName, string FileFullName, string bucketSubName)
         {
             try
             {
@@ -39,7 +41,7 @@ namespace EvmeLio.FileUpload
 
                 var dcHeader = new Dictionary<string, string>()
             {
-                { "Expires", DateTime.Now.AddYears(1).ToString("ddd, dd MMM yyy HH':'mm':'ss 'GMT'") },
+                { "Expires", DateTime.UtcNow.AddYears(1).ToString("ddd, dd MMM yyy HH':'mm':'ss 'GMT'", CultureInfo.InvariantCulture) },
                 {"Cache-Control", "public, max-age=31536000"},
             };
                 await FileSource.ToFile(FileFullName);
@@ -81,7 +83,7 @@ namespace EvmeLio.FileUpload
             }
         }
 
-        public async void UploadFileAsync(string FileFullName, IFormFile file, string FileName, string bucketSubName)
+        public async Task UploadFileAsync(string FileFullName, IFormFile file, string FileName, string bucketSubName)
         {
             s3Client = new AmazonS3Client(_Configrations.AWSConfig.AWSAccessKeyId, _Configrations.AWSConfig.AWSSecretAccessKey, Amazon.RegionEndpoint.GetBySystemName(_Configrations.AWSConfig.Region));
 
@@ -107,8 +109,8 @@ namespace EvmeLio.FileUpload
                     CannedACL = S3CannedACL.PublicRead
                 };
 
-                fileTransferUtilityRequest.Metadata.Add("Expires", DateTime.Now.AddYears(1).ToString("ddd, dd MMM yyy HH':'mm':'ss 'GMT'"));
-                fileTransferUtilityRequest.Metadata.Add("Cache-Control", "public, max-age=31536000");
+                fileTransferUtilityRequest.Headers["Expires"] = DateTime.UtcNow.AddYears(1).ToString("ddd, dd MMM yyy HH':'mm':'ss 'GMT'", CultureInfo.InvariantCulture);
+                fileTransferUtilityRequest.Headers["Cache-Control"] = "public, max-age=31536000";
 
 
                 await fileTransferUtility.UploadAsync(fileTransferUtilityRequest);
@@ -140,7 +142,7 @@ namespace EvmeLio.FileUpload
             }
         }
 
-        public async void UploadFileToServerAsync(string FileFullName, IFormFile file)
+        public async Task UploadFileToServerAsync(string FileFullName, IFormFile file)
         {
             using (FileStream fs = File.Create(FileFullName))
             {
@@ -150,7 +152,7 @@ namespace EvmeLio.FileUpload
             }
         }
 
-        public async void DeleteFileAsync(string FileName, string bucketSubName)
+        public async Task DeleteFileAsync(string FileName, string bucketSubName)
         {
             s3Client = new AmazonS3Client(_Configrations.AWSConfig.AWSAccessKeyId, _Configrations.AWSConfig.AWSSecretAccessKey, Amazon.RegionEndpoint.GetBySystemName(_Configrations.AWSConfig.Region));
 

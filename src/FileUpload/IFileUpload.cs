@@ -1,17 +1,18 @@
 using Microsoft.AspNetCore.Http;
+using System.Threading.Tasks;
 
 namespace EvmeLio.FileUpload
 {
     public interface IFileUpload
     {
         #region Methods
-        void UploadFileInAWSWithTinify(IFormFile file, string FileName, string FileFullName, string bucketSubName);
+        Task UploadFileInAWSWithTinify(IFormFile file, string FileName, string FileFullName, string bucketSubName);
 
-        void UploadFileAsync(string FileFullName, IFormFile file, string FileName, string bucketSubName);
+        Task UploadFileAsync(string FileFullName, IFormFile file, string FileName, string bucketSubName);
 
-        void UploadFileToServerAsync(string FileFullName, IFormFile file);
+        Task UploadFileToServerAsync(string FileFullName, IFormFile file);
 
-        void DeleteFileAsync(string FileName, string bucketSubName);
+        Task DeleteFileAsync(string FileName, string bucketSubName);
 
         #endregion
     }

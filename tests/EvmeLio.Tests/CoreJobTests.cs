@@ -62,6 +62,11 @@ namespace EvmeLio.Tests
 
             Assert.Equal("V1aqTDGdfBNEMVTS3mLrBw==", crypto.Encrypt("Hello EvmeLio"));
             Assert.Equal("नमस्ते, EvmeLio!", crypto.Decrypt(crypto.Encrypt("नमस्ते, EvmeLio!")));
+            Environment.SetEnvironmentVariable("EVMELIO_ENCRYPTION_KEY", "K3y0fApp");
+            IEncrypDecrypt keyed = new EncrypDecrypt();
+            Environment.SetEnvironmentVariable("EVMELIO_ENCRYPTION_KEY", null);
+            Assert.NotEqual("V1aqTDGdfBNEMVTS3mLrBw==", keyed.Encrypt("Hello EvmeLio"));
+            Assert.Equal("Hello EvmeLio", keyed.Decrypt(keyed.Encrypt("Hello EvmeLio")));
         }
 
         [Fact]

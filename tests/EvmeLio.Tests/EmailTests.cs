@@ -94,6 +94,9 @@ namespace EvmeLio.Tests
 
             await emailService.SendEmailAsync("plain@evmelio.test", "Welcome", "<b>Hello</b>");
             await emailService.SendEmailWithAttachmentAsync("attached@evmelio.test", "Invoice", "<p>Attached</p>", attachment);
+            using (File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
 
             var plain = smtp.To("plain@evmelio.test");
             Assert.Equal("Welcome", plain.Subject);
@@ -111,7 +114,7 @@ namespace EvmeLio.Tests
             var invitation = Path.Combine(Path.GetTempPath(), "evmelio-invitation.txt");
             File.WriteAllText(invitation, "invitation");
 
-            await emailService.SendForgotPasswordEmailAsync(new ForgotPasswordEmailSendModel { Email = "forgot@evmelio.test", Link = "https://evmelio.test/reset/7" });
+            await emailService.SendForgotPasswordEmailAsync(new ForgotPasswordEmailSendModel { Email = "forgot@evmelio.test", Link = "https://evmelio.test/reset?id=7&key=a" });
             await emailService.SendEnquiryEmailAsync(new ForgotPasswordEmailSendModel { Email = "enquiry@evmelio.test" });
             await emailService.SendEnquiryEmailToAdminAsync(new EnquiryEmailModel { TypeOfEnquiry = 1, AdminEmail = "store@evmelio.test" });
             await emailService.SendEnquiryEmailToAdminAsync(new EnquiryEmailModel { TypeOfEnquiry = 2, AdminEmail = "press@evmelio.test" });
@@ -121,7 +124,7 @@ namespace EvmeLio.Tests
             var forgot = smtp.To("forgot@evmelio.test");
             Assert.Equal("Sample Store | Password Reset", forgot.Subject);
             Assert.Contains("Hello forgot@evmelio.test,", forgot.HtmlBody);
-            Assert.Contains("href=\"https://evmelio.test/reset/7\"", forgot.HtmlBody);
+            Assert.Contains("href=\"https://evmelio.test/reset?id=7&amp;key=a\"", forgot.HtmlBody);
             Assert.Equal("Sample Store | Enquiry", smtp.To("enquiry@evmelio.test").Subject);
             Assert.Contains("Hello enquiry@evmelio.test,", smtp.To("enquiry@evmelio.test").HtmlBody);
             Assert.Equal("Sample Store | Enquiry", smtp.To("store@evmelio.test").Subject);

@@ -1,14 +1,16 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
-using System.Linq;
+using System.Threading.Tasks;
 using Amazon;
 using Amazon.S3;
 using Amazon.S3.Model;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Options;
 using SkiaSharp;
+using TinifyAPI;
 using Xunit;
 using ZenviVexAdminModels.UtilityModel;
 
@@ -84,18 +86,6 @@ namespace EvmeLio.Tests
             return Path.Combine(Directory.CreateTempSubdirectory("evmelio").FullName, name);
         }
 
-        private static bool Holds(string path, byte[] content)
-        {
-            try
-            {
-                return File.ReadAllBytes(path).SequenceEqual(content);
-            }
-            catch (IOException)
-            {
-                return false;
-            }
-        }
-
         private static byte[] Read(GetObjectResponse response)
         {
             var content = new MemoryStream();
@@ -104,33 +94,33 @@ namespace EvmeLio.Tests
         }
 
         [Fact]
-        public void UploadsFileToServer()
+        public async Task UploadsFileToServer()
         {
             var path = TempPath("saved.txt");
             var content = "saved on disk"u8.ToArray();
 
-            fileUpload.UploadFileToServerAsync(path, Upload(content, "saved.txt"));
+            await fileUpload.UploadFileToServerAsync(path, Upload(content, "saved.txt"));
 
-            LocalServer.Poll(() => Holds(path, content), "saved.txt was not written");
+            Assert.Equal(content, File.ReadAllBytes(path));
         }
 
         [Fact]
-        public void UploadsFileToS3SubFolder()
+        public async Task UploadsFileToS3SubFolder()
         {
             var content = "quarterly report"u8.ToArray();
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
 
-            fileUpload.UploadFileAsync(TempPath("report.txt"), Upload(content, "report.txt"), "report.txt", "/sub");
+            await fileUpload.UploadFileAsync(TempPath("report.txt"), Upload(content, "report.txt"), "report.txt", "/sub");
 
-            LocalServer.Poll(() => moto.Exists("sub/report.txt"), "report.txt was not uploaded");
-            var stored = moto.S3.GetObjectAsync("bkt", "sub/report.txt").Result;
+            var stored = await moto.S3.GetObjectAsync("bkt", "sub/report.txt");
             Assert.Equal(content, Read(stored));
             Assert.Equal(S3StorageClass.StandardInfrequentAccess, stored.StorageClass);
-            Assert.Equal("public, max-age=31536000", stored.Metadata["Cache-Control"]);
-            Assert.EndsWith("GMT", stored.Metadata["Expires"]);
+            Assert.Equal("public, max-age=31536000", stored.Headers.CacheControl);
+            Assert.EndsWith("GMT", stored.ExpiresString);
         }
 
         [Fact]
-        public void CompressesImageWithTinifyAndStoresItInS3()
+        public async Task CompressesImageWithTinifyAndStoresItInS3()
         {
             var path = TempPath("photo.png");
             byte[] png;
@@ -140,10 +130,9 @@ namespace EvmeLio.Tests
                 png = bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
             }
 
-            fileUpload.UploadFileInAWSWithTinify(Upload(png, "photo.png"), "photo.png", path, "/sub");
+            await fileUpload.UploadFileInAWSWithTinify(Upload(png, "photo.png"), "photo.png", path, "/sub");
 
-            LocalServer.Poll(() => moto.Exists("sub/photo.png"), "photo.png was not stored");
-            var stored = moto.S3.GetObjectAsync("bkt", "sub/photo.png").Result;
+            var stored = await moto.S3.GetObjectAsync("bkt", "sub/photo.png");
             var storedBytes = Read(stored);
             using (var image = SKBitmap.Decode(storedBytes))
             {
@@ -154,13 +143,26 @@ namespace EvmeLio.Tests
         }
 
         [Fact]
-        public void DeletesFileFromS3()
+        public async Task DeletesFileFromS3()
         {
-            moto.S3.PutObjectAsync(new PutObjectRequest { BucketName = "bkt", Key = "sub/old.txt", ContentBody = "old" }).Wait();
+            await moto.S3.PutObjectAsync(new PutObjectRequest { BucketName = "bkt", Key = "sub/old.txt", ContentBody = "old" });
 
-            fileUpload.DeleteFileAsync("old.txt", "/sub");
+            await fileUpload.DeleteFileAsync("old.txt", "/sub");
 
-            LocalServer.Poll(() => !moto.Exists("sub/old.txt"), "old.txt was not deleted");
+            Assert.False(moto.Exists("sub/old.txt"));
+        }
+
+        [Fact]
+        public async Task ReportsFailuresToTheCaller()
+        {
+            var missingBucket = new FileUpload.FileUpload(Options.Create(new Configrations
+            {
+                AWSConfig = new AWSConfig { AWSAccessKeyId = "test", AWSSecretAccessKey = "test", Region = "us-east-1", BucketName = "missing" }
+            }));
+
+            await Assert.ThrowsAsync<ClientException>(() => fileUpload.UploadFileInAWSWithTinify(Upload("not an image"u8.ToArray(), "notes.png"), "notes.png", TempPath("notes.png"), "/sub"));
+            await Assert.ThrowsAsync<AmazonS3Exception>(() => missingBucket.UploadFileAsync(TempPath("report.txt"), Upload("report"u8.ToArray(), "report.txt"), "report.txt", ""));
+            await Assert.ThrowsAsync<AmazonS3Exception>(() => missingBucket.DeleteFileAsync("report.txt", ""));
         }
     }
 }
