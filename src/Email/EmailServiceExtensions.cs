@@ -35,39 +35,39 @@ namespace EvmeLio.Email
         public static Task SendEnquiryEmailAsync(this IEmailService emailService,
                                                 ForgotPasswordEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/EnquiryEmailTemplate.html");
-            strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
-            return emailService.SendEmailAsync(model.Email, "Sample Store | Enquiry", strForgotPasswordTemplate);
+            var strEnquiryTemplate = File.ReadAllText("Templates/Email/EnquiryEmailTemplate.html");
+            strEnquiryTemplate = ReplaceTemplateFields(strEnquiryTemplate, model);
+            return emailService.SendEmailAsync(model.Email, "Sample Store | Enquiry", strEnquiryTemplate);
         }
 
         public static Task SendEnquiryEmailToAdminAsync(this IEmailService emailService,
                                                 EnquiryEmailModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/EnquiryEmailForAdminTemplate.html");
+            var strEnquiryForAdminTemplate = File.ReadAllText("Templates/Email/EnquiryEmailForAdminTemplate.html");
 
             if (model.TypeOfEnquiry == 1)
                 model.Website = "Sample Store";
             else
                 model.Website = "Sample Press";
 
-            strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
-            return emailService.SendEmailAsync(model.AdminEmail, model.Website + " | Enquiry", strForgotPasswordTemplate);
+            strEnquiryForAdminTemplate = ReplaceTemplateFields(strEnquiryForAdminTemplate, model);
+            return emailService.SendEmailAsync(model.AdminEmail, model.Website + " | Enquiry", strEnquiryForAdminTemplate);
         }
 
         public static Task SendInvitationWithAttachmentEmailAsync(this IEmailService emailService,
                                                 ForgotPasswordEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/InvitationEmailTemplate.html");
-            strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
-            return emailService.SendEmailWithAttachmentAsync(model.Email, "Sample Store | Enquiry", strForgotPasswordTemplate, model.Link);
+            var strInvitationTemplate = File.ReadAllText("Templates/Email/InvitationEmailTemplate.html");
+            strInvitationTemplate = ReplaceTemplateFields(strInvitationTemplate, model);
+            return emailService.SendEmailWithAttachmentAsync(model.Email, "Sample Store | Enquiry", strInvitationTemplate, model.Link);
         }
 
         public static Task SendInvitationForAdminEmailAsync(this IEmailService emailService,
                                                 InvitationEmailSendModel model)
         {
-            var strForgotPasswordTemplate = File.ReadAllText("Templates/Email/InvitationSentToAdmin.html");
-            strForgotPasswordTemplate = ReplaceTemplateFields(strForgotPasswordTemplate, model);
-            return emailService.SendEmailAsync(model.AdminEmail, "New Query received", strForgotPasswordTemplate);
+            var strInvitationForAdminTemplate = File.ReadAllText("Templates/Email/InvitationSentToAdmin.html");
+            strInvitationForAdminTemplate = ReplaceTemplateFields(strInvitationForAdminTemplate, model);
+            return emailService.SendEmailAsync(model.AdminEmail, "New Query received", strInvitationForAdminTemplate);
         }
     }
 }
