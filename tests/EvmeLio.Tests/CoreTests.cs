@@ -29,7 +29,7 @@ namespace EvmeLio.Tests
         public T Instance { get; set; }
     }
 
-    public class CoreJobTests
+    public class CoreTests
     {
         private static readonly Book[] Books =
         {
